@@ -1,0 +1,121 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Day : MonoBehaviour
+{
+    public Button[] dayBtn;
+    public GameObject lockIcon;
+    public GameObject downIcon;
+    public GameObject title;
+    
+    public GameObject loading;
+    public Alert01 alert;
+    public Alert02 alert2;
+
+    private ConnectManager connect;
+    private SceneMove sceneMove;
+
+    private bool isVideo;
+
+    private void Start()
+    {
+        sceneMove = new SceneMove();
+        connect = new ConnectManager();
+
+        title.GetComponent<RectTransform>().anchoredPosition = new Vector2((428f * (AppInfo.Instence.StepNum -1)) * -1f, (AppInfo.Instence.MonthNum - 1) * 80f);
+
+        WWWForm form = new WWWForm();
+        form.AddField("step", AppInfo.Instence.StepNum);
+        form.AddField("month", AppInfo.Instence.MonthNum);
+
+        resultFunction returnData = ListInfo;
+        StartCoroutine(connect.SendData(AppInfo.Instence.LIST_URL, "post", form, null, false, returnData));
+    }
+
+    private void ListInfo(string _result)
+    {
+        JSONObject data = new JSONObject(_result);
+
+        for (int i = 0; i < data.Count; i++)
+        {
+            string stateData = data[i]["STATE"].ToString().Replace("\"", "");
+            int num = i + 1;
+
+            if(dayBtn[i] == null)
+            {
+                break;
+            }
+            else
+            {
+                if (stateData == "N")
+                {
+                    lockIcon.transform.Find("Lock" + num).gameObject.SetActive(true);
+                    dayBtn[i].gameObject.GetComponent<Image>().color = new Color(0.29411766f, 0.29411766f, 0.29411766f);
+                    dayBtn[i].onClick.AddListener(delegate ()
+                    {
+                        alert.Open("준비중입니다.");
+                    });
+                }
+                else
+                {
+                    string fileName = data[i]["FILENAME"].ToString().Replace("\"", "") + ".mp4";
+                    if (!System.IO.File.Exists(AppInfo.Instence.FILE_PATH + "/" + fileName))
+                    {
+                        downIcon.transform.Find("Down" + num).gameObject.SetActive(true);
+                        dayBtn[i].gameObject.GetComponent<Image>().color = new Color(0.29411766f, 0.29411766f, 0.29411766f);
+                        dayBtn[i].onClick.AddListener(delegate ()
+                        {
+                            isVideo = false;
+                            AppInfo.Instence.MyVideoName = fileName;
+                            resultFunction returnData = SessionIDSand;
+                            StartCoroutine(connect.SendData(AppInfo.Instence.SESSIONID_URL + "?uid=" + AppInfo.Instence.UserId + "&jisa_seq=" + AppInfo.Instence.JisaSEQ, "post", null, null, false, returnData));
+                        });
+                    }
+                    else
+                    {
+                        dayBtn[i].onClick.AddListener(delegate ()
+                        {
+                            isVideo = true;
+                            AppInfo.Instence.DayNum = num;
+                            AppInfo.Instence.MyVideoName = fileName;
+                            resultFunction returnData = SessionIDSand;
+                            StartCoroutine(connect.SendData(AppInfo.Instence.SESSIONID_URL + "?uid=" + AppInfo.Instence.UserId + "&jisa_seq=" + AppInfo.Instence.JisaSEQ, "post", null, null, false, returnData));
+                        });
+                    }
+                }
+            }
+
+        }
+    }
+
+    private void SessionIDSand(string _result)
+    {
+        JSONObject getData = new JSONObject(_result);
+
+        string result = getData["RESULT"].ToString().Replace("\"", "");
+        string msg = getData["MSG"].ToString().Replace("\"", "");
+
+        if (result != "OK")
+        {
+            loading.SetActive(false);
+            alert.Open(msg);
+            return;
+        }
+
+        string sessionid = getData["SESSIONID"].ToString().Replace("\"", "");
+
+        Debug.Log("session: " + (AppInfo.Instence.SessionID == sessionid ? "match" : "mismatch"));
+
+        if (AppInfo.Instence.SessionID != sessionid)
+        {
+            alert.Open("다른 곳에서 로그인 중입니다. 관리자에게 문의해 주세요.");
+            return;
+        }
+        if (!isVideo)
+        {
+            alert2.Open("콘텐츠를 다운로드 하시겠습니까?");
+            return;
+        }
+        sceneMove.Change(AppInfo.Instence.scenePlayer, loading);
+    }
+}
