@@ -1,0 +1,33 @@
+// Replacement for the JSONObject plug-in, with the members that the app's scripts call.
+// The parsing is handed on to System.Text.Json.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+
+public class JSONObject
+{
+    readonly JsonElement value;
+    public List<JSONObject> list;
+
+    public JSONObject(string text) : this(JsonDocument.Parse(text).RootElement) { }
+
+    JSONObject(JsonElement value)
+    {
+        this.value = value;
+        list = value.ValueKind == JsonValueKind.Array ? value.EnumerateArray().Select(v => new JSONObject(v)).ToList()
+            : value.ValueKind == JsonValueKind.Object ? value.EnumerateObject().Select(p => new JSONObject(p.Value)).ToList()
+            : new List<JSONObject>();
+    }
+
+    /// <summary>Null only where the key is missing.</summary>
+    public JSONObject this[string key] =>
+        value.ValueKind == JsonValueKind.Object && value.TryGetProperty(key, out var found) ? new JSONObject(found) : null;
+
+    public JSONObject this[int index] => list[index];
+
+    public int Count => list.Count;
+
+    /// <summary>The value's JSON text: a string keeps its quotes, a JSON null gives null.</summary>
+    public override string ToString() =>
+        value.ValueKind == JsonValueKind.String ? "\"" + value.GetString() + "\"" : value.GetRawText();
+}
