@@ -91,10 +91,15 @@ public class AppTests
 
     static string MoviePath(string file) => Path.Combine(AppInfo.Instence.FILE_PATH, file);
 
-    static void OpenPlayer()
+    static void PutMovie(string file)
     {
         Directory.CreateDirectory(AppInfo.Instence.FILE_PATH);
-        File.Copy(Path.Combine(serverFiles, "s1m1d1.mp4"), MoviePath("s1m1d1.mp4"), true);
+        File.Copy(Path.Combine(serverFiles, file), MoviePath(file), true);
+    }
+
+    static void OpenPlayer()
+    {
+        PutMovie("s1m1d1.mp4");
         OpenDay();
         Open("Day1", "Player");
         Until(() => Player.isPlaying && Find("PlayerUI").GetComponent<iTween>() == null);
@@ -180,8 +185,7 @@ public class AppTests
     [Fact]
     public void Day_NotReadyAlerts_MissingFileAsksToDownload_PresentFileOpensPlayer()
     {
-        Directory.CreateDirectory(AppInfo.Instence.FILE_PATH);
-        File.Copy(Path.Combine(serverFiles, "s1m1d1.mp4"), MoviePath("s1m1d1.mp4"), true);
+        PutMovie("s1m1d1.mp4");
         File.Delete(MoviePath("s1m1d2.mp4"));
         OpenDay();
         Assert.NotNull(Find("Down2"));

@@ -26,11 +26,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            if (obj is Component c && c.gameObject.components.Remove(c) && c is Behaviour b)
-            {
-                Engine.SendMessage(b, "OnDestroy");
-                b.destroyed = true;
-            }
+            if (obj is Component c && c.gameObject.components.Remove(c) && c is Behaviour b) Engine.Destroyed(b);
         }
     }
 

@@ -88,17 +88,19 @@ namespace UnityEngine
 
         static void SwapScene()
         {
-            foreach (var b in Behaviours(false))
-            {
-                SendMessage(b, "OnDestroy");
-                b.destroyed = true;
-            }
+            foreach (var b in Behaviours(false)) Destroyed(b);
             Roots.Clear();
             routines.Clear();
             SceneLoads.Clear();
             SceneName = pendingScene;
             pendingScene = null;
             Scenes[SceneName]();
+        }
+
+        internal static void Destroyed(Behaviour b)
+        {
+            SendMessage(b, "OnDestroy");
+            b.destroyed = true;
         }
 
         internal static void StartRoutine(MonoBehaviour owner, IEnumerator body) =>
