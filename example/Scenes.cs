@@ -136,23 +136,25 @@ public static class Scenes
 
     static void PlayerScene()
     {
-        var video = Add<Video>("Video");
+        var canvas = Obj("Canvas", width: 1920);
+        canvas.AddComponent<Canvas>();
+        var video = Add<Video>("Video", canvas);
         video.videoPlayer = video.gameObject.AddComponent<VideoPlayer>();
-        video.videoBox = Obj("VideoBox");
+        video.videoBox = Obj("VideoBox", canvas);
         video.videoBox.AddComponent<Button>();
         video.videoBox.AddComponent<Image>();
-        video.imgBtnSet = Obj("ImgBtnSet");
-        video.playBtnSet = Obj("PlayBtnSet");
+        video.imgBtnSet = Obj("ImgBtnSet", canvas);
+        video.playBtnSet = Obj("PlayBtnSet", canvas);
         Add<Button>("PlayBtn", video.playBtnSet).gameObject.SetActive(false);
         Add<Button>("StopBtn", video.playBtnSet);
-        video.playrUI = Obj("PlayerUI", width: 1600);
+        video.playrUI = Obj("PlayerUI", canvas, width: 1600);
         Add<Text>("TimeText", video.playrUI);
         Add<Button>("BarBtn", video.playrUI);
         Add<Button>("ReplayBtn", video.playrUI);
         Obj("BarOn", video.playrUI);
         Obj("BarOff", video.playrUI, width: 1400, x: 104);
         Obj("Dot", video.playrUI, x: 52);
-        video.backBtn = Add<Button>("BackBtn");
+        video.backBtn = Add<Button>("BackBtn", canvas);
         video.loading = LoadingObj();
         video.alert = Alert(10000, video.loading);
     }

@@ -48,5 +48,7 @@ public class ConnectManager
         }
        
         _result?.Invoke(Result);
+
+        www.Dispose();
     }
 }

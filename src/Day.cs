@@ -36,7 +36,7 @@ public class Day : MonoBehaviour
     {
         JSONObject data = new JSONObject(_result);
 
-        for (int i = 0; i < data.Count; i++)
+        for (int i = 0; i < data.Count && i < dayBtn.Length; i++)
         {
             string stateData = data[i]["STATE"].ToString().Replace("\"", "");
             int num = i + 1;
@@ -92,8 +92,8 @@ public class Day : MonoBehaviour
     {
         JSONObject getData = new JSONObject(_result);
 
-        string result = getData["RESULT"].ToString().Replace("\"", "");
-        string msg = getData["MSG"].ToString().Replace("\"", "");
+        string result = getData["RESULT"]?.ToString().Replace("\"", "");
+        string msg = getData["MSG"]?.ToString().Replace("\"", "") ?? _result;
 
         if (result != "OK")
         {

@@ -44,22 +44,29 @@ public class Download : MonoBehaviour
         }
 
 
-        using (WebResponse response = request_before.GetResponse())
+        try
         {
-            // 해당 url의 파일크기를 구한다.
-            totalLength = response.ContentLength;
+            using (WebResponse response = request_before.GetResponse())
+            {
+                // 해당 url의 파일크기를 구한다.
+                totalLength = response.ContentLength;
 
 
-            if (totalLength != -1)
-            {
-                downFileTotalByte = GetSize(totalLength, 2);
-                progressText.text = "0Byte / " + downFileTotalByte;
-                StartCoroutine(DownloadSet(url, fileName));
+                if (totalLength != -1)
+                {
+                    downFileTotalByte = GetSize(totalLength, 2);
+                    progressText.text = "0Byte / " + downFileTotalByte;
+                    StartCoroutine(DownloadSet(url, fileName));
+                }
+                else
+                {
+                    alert.Open("파일이 존재하지 않습니다.");
+                }
             }
-            else
-            {
-                alert.Open("파일이 존재하지 않습니다.");
-            }
+        }
+        catch (WebException)
+        {
+            alert.Open("파일이 존재하지 않습니다.");
         }
     }
 
@@ -86,6 +93,8 @@ public class Download : MonoBehaviour
         if (uwr.isNetworkError || uwr.isHttpError)
         {
             Debug.LogError(uwr.error);
+            File.Delete(destinationPath);
+            alert.Open("다운로드에 실패했습니다.");
         }
         else
         {
@@ -93,6 +102,8 @@ public class Download : MonoBehaviour
             progressText.text = downFileTotalByte + " / " + downFileTotalByte;
             alert.Open("다운로드가 완료되었습니다.");
         }
+
+        uwr.Dispose();
     }
 
     string GetSize(long pDrvSize, int pi)

@@ -16,7 +16,7 @@ public class Loading : MonoBehaviour
         rectProgressBar = progressBar.gameObject.GetComponent<RectTransform>();
         fullProgressBarSize = rectProgressBar.rect.width;
 
-        rectProgressBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 0);
+        rectProgressBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 0);
 
         // 비동기 씬 로딩
         StartCoroutine(LoadScene());
@@ -47,7 +47,7 @@ public class Loading : MonoBehaviour
             {
                 // 위에서 설정했던 allowSceneActivation을 true로 바꿔주면 될 때까지 기다리던 씬이 이제 준비되어
                 // 전환을 막고 있던 부분이 풀리고 씬이 교체됩니다
-                rectProgressBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, fullProgressBarSize);
+                rectProgressBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, fullProgressBarSize);
                 progressLabel.text = "100%";
                 oper.allowSceneActivation = true;
 
@@ -58,7 +58,7 @@ public class Loading : MonoBehaviour
                 float progress1 = oper.progress;
                 
                  float barSize = fullProgressBarSize * progress1;
-                rectProgressBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, barSize);
+                rectProgressBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, barSize);
 
                 int percent = Mathf.RoundToInt(progress);
                 progressLabel.text = percent.ToString() + "%";

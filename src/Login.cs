@@ -67,7 +67,7 @@ public class Login : MonoBehaviour
             alert.Open("아이디를 입력해 주세요.");
             return;
         }
-        if (char.GetUnicodeCategory(idText[0]) == UnicodeCategory.OtherLetter)
+        if (System.Array.Exists(idText, c => char.GetUnicodeCategory(c) == UnicodeCategory.OtherLetter))
         {
             alert.Open("아이디는 한글을 입력할 수 없습니다.");
             return;
@@ -82,7 +82,7 @@ public class Login : MonoBehaviour
             alert.Open("비밀번호를 입력해 주세요.");
             return;
         }
-        if (char.GetUnicodeCategory(pwText[0]) == UnicodeCategory.OtherLetter)
+        if (System.Array.Exists(pwText, c => char.GetUnicodeCategory(c) == UnicodeCategory.OtherLetter))
         {
             alert.Open("비밀번호는 한글을 입력할 수 없습니다.");
             return;
@@ -97,16 +97,20 @@ public class Login : MonoBehaviour
         userId = idInputField.text;
         userPw = pwInputField.text;
 
+        WWWForm form = new WWWForm();
+        form.AddField("id", userId);
+        form.AddField("pwd", userPw);
+
         resultFunction returnData = LoginSand;
-        StartCoroutine(connect.SendData(AppInfo.Instence.LOGIN_URL + "?id=" + userId + "&pwd=" + System.Uri.EscapeDataString(userPw), "post", null, null, false, returnData));
+        StartCoroutine(connect.SendData(AppInfo.Instence.LOGIN_URL, "post", form, null, false, returnData));
     }
 
     void LoginSand(string _result)
     {
         JSONObject getData = new JSONObject(_result);
 
-        string result = getData["RESULT"].ToString().Replace("\"", "");
-        string msg = getData["MSG"].ToString().Replace("\"", "");
+        string result = getData["RESULT"]?.ToString().Replace("\"", "");
+        string msg = getData["MSG"]?.ToString().Replace("\"", "") ?? _result;
 
         if (result != "OK")
         {

@@ -342,7 +342,7 @@ public class Video : MonoBehaviour
         JSONObject jsonObj = new JSONObject(_result);
 
         // Any reply other than OK leaves the video unloaded.
-        if (jsonObj["RE"].ToString().Replace("\"", "") == "OK") {
+        if (jsonObj["RE"]?.ToString().Replace("\"", "") == "OK") {
             StartCoroutine(PlayVideo(this.filePath));
         }
     }
@@ -398,17 +398,19 @@ public class Video : MonoBehaviour
             return;
         }
 
-        // Gives the click's x relative to the bar's left edge, taking the player UI as centred on
-        // screen. For example, screen 1920, UI 1600 and mouse 904 give 904 - 160 - 104 = 640.
-        float clickX = Input.mousePosition.x - (Screen.width - this.rectPlayrUI.rect.width) / 2 - this.timerBGX;
+        // Gives the click's x relative to the bar's left edge in canvas units, taking the player UI as
+        // centred on screen. For example, screen 1920 at scale 1, UI 1600 and mouse 904 give
+        // 904 - 160 - 104 = 640; screen 1280 at scale 2/3 and mouse 602.7 give the same.
+        float scale = this.rectPlayrUI.GetComponentInParent<Canvas>().scaleFactor;
+        float clickX = Input.mousePosition.x / scale - (Screen.width / scale - this.rectPlayrUI.rect.width) / 2 - this.timerBGX;
         
         if(clickX < 0){
 
             clickX = 0;
 
-        }else if(clickX > 1400){
+        }else if(clickX > this.rectTimerBarBg.rect.width){
 
-            clickX = 1400;
+            clickX = this.rectTimerBarBg.rect.width;
 
         }
 
@@ -444,7 +446,7 @@ public class Video : MonoBehaviour
         if(isLoop){
             isLoop = false;
             iTween.Stop(this.loopBtn.gameObject);
-            this.rectLoopBtn.rotation = new Quaternion(0 , 0 , 0 , 0);
+            this.rectLoopBtn.rotation = Quaternion.identity;
         }else{
             isLoop = true;
             iTween.RotateTo(this.loopBtn.gameObject, iTween.Hash("z", 181, "time", 1.5f, "easeType", iTween.EaseType.linear, "loopType", iTween.LoopType.loop));
@@ -457,10 +459,6 @@ public class Video : MonoBehaviour
     /// </summary>
     private void VideoBack()
     {
-        if (!isLoadComplete){
-            return;
-        }
-
         if (isBackBtn)
         {
             return;
@@ -539,6 +537,8 @@ public class Video : MonoBehaviour
             _img.color = new Color(1, 1, 1, 1);
             _img.gameObject.SetActive(true);
         }
+
+        wr.Dispose();
 
     }
 

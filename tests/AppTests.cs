@@ -1,6 +1,8 @@
 // Drives the app's scripts in the scenes that example/ builds, through the engine stand-in's frame loop,
 // against the server stand-in on a free loopback port with the proxy pointed at it.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -105,6 +107,13 @@ public class AppTests
         Until(() => Player.isPlaying && Find("PlayerUI").GetComponent<iTween>() == null);
     }
 
+    static void OpenForMissingLesson(string scene)
+    {
+        AppInfo.Instence.MyVideoName = "none.mp4";
+        Engine.LoadScene(scene);
+        Frames(2);
+    }
+
     [Fact]
     public void LogIn_ShowsServerMessageOrOpensStepThroughLoading()
     {
@@ -203,16 +212,26 @@ public class AppTests
     }
 
     [Fact]
-    public async Task Day_SessionReplacedByAnotherLoginAlerts()
+    public async Task Day_SessionReplacedOrUnreadableAlerts()
     {
         OpenDay();
         using (var client = new HttpClient())
-            (await client.PostAsync(AppInfo.Instence.LOGIN_URL + "?id=teacher01&pwd=lesson123", new StringContent(""))).Dispose();
+            (await client.PostAsync(AppInfo.Instence.LOGIN_URL, new FormUrlEncodedContent(new Dictionary<string, string> { ["id"] = "teacher01", ["pwd"] = "lesson123" }))).Dispose();
         Run("click Day1");
         Until(() => Find("AlertText") != null);
         Assert.Equal("다른 곳에서 로그인 중입니다. 관리자에게 문의해 주세요.", Text("AlertText"));
         Frames(3);
         Assert.Equal("Day", Engine.SceneName);
+
+        var sessionUrl = typeof(AppInfo).GetField("SESSIONID_URL");
+        sessionUrl.SetValue(AppInfo.Instence, AppInfo.Instence.VIDEO_URL + "none.asp");
+        try
+        {
+            Run("click AlertOk", "click Day1");
+            Until(() => Find("AlertText") != null);
+        }
+        finally { sessionUrl.SetValue(AppInfo.Instence, "http://admin.learnhub.example/api/sessionid_call.asp"); }
+        Assert.Equal("error: HTTP/1.1 404 Not Found", Text("AlertText"));
     }
 
     [Fact]
@@ -230,6 +249,19 @@ public class AppTests
         Assert.Equal(1000, Find("ProgressBar").GetComponent<RectTransform>().rect.width);
         Open("AlertOk", "Day");
         Assert.Null(Find("Down2"));
+    }
+
+    [Fact]
+    public void Download_MissingOrFailedFileAlertsAndKeepsNothing()
+    {
+        OpenForMissingLesson("Download");
+        Assert.Equal("파일이 존재하지 않습니다.", Text("AlertText"));
+
+        var download = Find("Download").GetComponent<Download>();
+        var downloadSet = typeof(Download).GetMethod("DownloadSet", BindingFlags.Instance | BindingFlags.NonPublic);
+        download.StartCoroutine((IEnumerator)downloadSet.Invoke(download, new object[] { AppInfo.Instence.VIDEO_URL + "none.mp4", "none.mp4" }));
+        Until(() => Text("AlertText") == "다운로드에 실패했습니다.");
+        Assert.False(File.Exists(MoviePath("none.mp4")));
     }
 
     [Theory]
@@ -273,8 +305,21 @@ public class AppTests
         Assert.Equal(4, Player.time, 1);
         Run("mouse 10", "click BarBtn");
         Assert.True(Player.time < 0.1);
+        Screen.width = 1280;
+        try { Run("mouse 876", "click BarBtn"); }
+        finally { Screen.width = 1920; }
+        Assert.Equal(6, Player.time, 1);
         Run("mouse 5000", "click BarBtn");
         Until(() => Engine.SceneName == "Day");
+    }
+
+    [Fact]
+    public void Play_MissingVideoAlertsAndBackStillLeaves()
+    {
+        OpenForMissingLesson("Player");
+        Assert.Equal("비디오가 존재하지 않습니다.", Text("AlertText"));
+        Run("click AlertOk");
+        Open("BackBtn", "Day");
     }
 
     [Fact]
@@ -287,7 +332,7 @@ public class AppTests
         Frames(5);
         Assert.NotEqual(0, Find("ReplayBtn").transform.rotation.z);
         Run("click ReplayBtn");
-        Assert.Equal(new Quaternion(0, 0, 0, 0), Find("ReplayBtn").transform.rotation);
+        Assert.Equal(Quaternion.identity, Find("ReplayBtn").transform.rotation);
         Run("mouse 5000", "click BarBtn");
         Until(() => Engine.SceneName == "Day");
     }
@@ -297,19 +342,19 @@ public class AppTests
     {
         LogIn();
         string label = null;
-        float height = 0;
+        float width = 0;
         Run("click Step1");
         Until(() =>
         {
             if (Engine.SceneName == "Loading" && Find("ProgressLabel") != null)
             {
                 label = Text("ProgressLabel");
-                height = Find("ProgressBar").GetComponent<RectTransform>().rect.height;
+                width = Find("ProgressBar").GetComponent<RectTransform>().rect.width;
             }
             return Engine.SceneName == "Month";
         });
         Assert.Equal("100%", label);
-        Assert.Equal(100, height);
+        Assert.Equal(100, width);
     }
 
     [Fact]

@@ -9,7 +9,14 @@ public class JSONObject
     readonly JsonElement value;
     public List<JSONObject> list;
 
-    public JSONObject(string text) : this(JsonDocument.Parse(text).RootElement) { }
+    /// <summary>Text that isn't JSON, such as a failed request's error, gives an object with no keys.</summary>
+    public JSONObject(string text) : this(Parse(text)) { }
+
+    static JsonElement Parse(string text)
+    {
+        try { return JsonDocument.Parse(text).RootElement; }
+        catch (JsonException) { return default; }
+    }
 
     JSONObject(JsonElement value)
     {

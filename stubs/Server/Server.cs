@@ -61,7 +61,7 @@ public static class Server
         {
             switch (path)
             {
-                case "/api/login_proc.asp": reply = Login(query["id"], query["pwd"]); break;
+                case "/api/login_proc.asp": reply = Login(form["id"], form["pwd"]); break;
                 case "/api/sessionid_call.asp": reply = SessionId(query["uid"], query["jisa_seq"]); break;
                 case "/appinfo/compact/month_list.php": reply = MonthList(int.Parse(form["month"])); break;
                 case "/appinfo/compact/list_info.php": reply = ListInfo(form["step"], form["month"]); break;

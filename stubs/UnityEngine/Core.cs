@@ -67,6 +67,7 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
+        public T GetComponentInParent<T>() where T : class => GetComponent<T>() ?? transform.parent?.GetComponentInParent<T>();
         internal virtual Component Copy() => (Component)MemberwiseClone();
     }
 
@@ -125,6 +126,9 @@ namespace UnityEngine
             return copy;
         }
     }
+
+    /// <summary>A screen-space canvas scaled with the screen's width, as a CanvasScaler does, from the scenes' 1920 layout.</summary>
+    public class Canvas : Behaviour { public float scaleFactor => Screen.width / 1920f; }
 
     public class MonoBehaviour : Behaviour
     {

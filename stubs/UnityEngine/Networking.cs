@@ -12,7 +12,7 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
         static readonly Lazy<HttpClient> client = new Lazy<HttpClient>(() => new HttpClient());
@@ -47,6 +47,9 @@ namespace UnityEngine.Networking
             body = new ByteArrayContent(bodyData ?? new byte[0]),
             downloadHandler = new DownloadHandlerBuffer()
         };
+
+        /// <summary>Nothing native to release here: the body is read whole and the handler closes its file.</summary>
+        public void Dispose() { }
 
         public void SetRequestHeader(string name, string value) => headers[name] = value;
 

@@ -24,6 +24,7 @@ namespace UnityEngine
     {
         public float x, y, z, w;
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        public static Quaternion identity => new Quaternion(0, 0, 0, 1);
         public static Quaternion Euler(float x, float y, float z)
         {
             double half = z * Math.PI / 360;
@@ -65,7 +66,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width => 1920;
+        /// <summary>The host may set it, as a device with another screen would give.</summary>
+        public static int width { get; set; } = 1920;
         public static int sleepTimeout { get; set; }
     }
 
