@@ -224,13 +224,14 @@ public class AppTests
         Assert.Equal("Day", Engine.SceneName);
 
         var sessionUrl = typeof(AppInfo).GetField("SESSIONID_URL");
+        object realUrl = sessionUrl.GetValue(AppInfo.Instence);
         sessionUrl.SetValue(AppInfo.Instence, AppInfo.Instence.VIDEO_URL + "none.asp");
         try
         {
             Run("click AlertOk", "click Day1");
             Until(() => Find("AlertText") != null);
         }
-        finally { sessionUrl.SetValue(AppInfo.Instence, "http://admin.learnhub.example/api/sessionid_call.asp"); }
+        finally { sessionUrl.SetValue(AppInfo.Instence, realUrl); }
         Assert.Equal("error: HTTP/1.1 404 Not Found", Text("AlertText"));
     }
 

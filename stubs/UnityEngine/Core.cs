@@ -77,7 +77,7 @@ namespace UnityEngine
         public Transform parent { get; private set; }
         public Vector3 localPosition;
         public Vector3 localScale = new Vector3(1, 1, 1);
-        public Quaternion rotation = new Quaternion(0, 0, 0, 1);
+        public Quaternion rotation = Quaternion.identity;
         internal Vector2 size;
         internal Vector2 anchored;
 
