@@ -17,7 +17,7 @@ public class Alert02 : MonoBehaviour
         okBtn.onClick.AddListener(delegate ()
         {
 
-            sceneMove.Change(AppInfo.Instence.sceneDown, loading);
+            sceneMove.Change(AppInfo.Instance.sceneDown, loading);
 
         });
 

@@ -95,7 +95,7 @@ public class AppInfo
 
     private static AppInfo _Instance;
 
-    public static AppInfo Instence
+    public static AppInfo Instance
     {
         get
         {

@@ -22,14 +22,14 @@ public class Day : MonoBehaviour
         sceneMove = new SceneMove();
         connect = new ConnectManager();
 
-        title.GetComponent<RectTransform>().anchoredPosition = new Vector2((428f * (AppInfo.Instence.StepNum -1)) * -1f, (AppInfo.Instence.MonthNum - 1) * 80f);
+        title.GetComponent<RectTransform>().anchoredPosition = new Vector2((428f * (AppInfo.Instance.StepNum -1)) * -1f, (AppInfo.Instance.MonthNum - 1) * 80f);
 
         WWWForm form = new WWWForm();
-        form.AddField("step", AppInfo.Instence.StepNum);
-        form.AddField("month", AppInfo.Instence.MonthNum);
+        form.AddField("step", AppInfo.Instance.StepNum);
+        form.AddField("month", AppInfo.Instance.MonthNum);
 
         resultFunction returnData = ListInfo;
-        StartCoroutine(connect.SendData(AppInfo.Instence.LIST_URL, "post", form, null, false, returnData));
+        StartCoroutine(connect.SendData(AppInfo.Instance.LIST_URL, "post", form, null, false, returnData));
     }
 
     private void ListInfo(string _result)
@@ -59,16 +59,16 @@ public class Day : MonoBehaviour
                 else
                 {
                     string fileName = data[i]["FILENAME"].ToString().Replace("\"", "") + ".mp4";
-                    if (!System.IO.File.Exists(AppInfo.Instence.FILE_PATH + "/" + fileName))
+                    if (!System.IO.File.Exists(AppInfo.Instance.FILE_PATH + "/" + fileName))
                     {
                         downIcon.transform.Find("Down" + num).gameObject.SetActive(true);
                         dayBtn[i].gameObject.GetComponent<Image>().color = new Color(0.29411766f, 0.29411766f, 0.29411766f);
                         dayBtn[i].onClick.AddListener(delegate ()
                         {
                             isVideo = false;
-                            AppInfo.Instence.MyVideoName = fileName;
+                            AppInfo.Instance.MyVideoName = fileName;
                             resultFunction returnData = SessionIDSand;
-                            StartCoroutine(connect.SendData(AppInfo.Instence.SESSIONID_URL + "?uid=" + AppInfo.Instence.UserId + "&jisa_seq=" + AppInfo.Instence.JisaSEQ, "post", null, null, false, returnData));
+                            StartCoroutine(connect.SendData(AppInfo.Instance.SESSIONID_URL + "?uid=" + AppInfo.Instance.UserId + "&jisa_seq=" + AppInfo.Instance.JisaSEQ, "post", null, null, false, returnData));
                         });
                     }
                     else
@@ -76,10 +76,10 @@ public class Day : MonoBehaviour
                         dayBtn[i].onClick.AddListener(delegate ()
                         {
                             isVideo = true;
-                            AppInfo.Instence.DayNum = num;
-                            AppInfo.Instence.MyVideoName = fileName;
+                            AppInfo.Instance.DayNum = num;
+                            AppInfo.Instance.MyVideoName = fileName;
                             resultFunction returnData = SessionIDSand;
-                            StartCoroutine(connect.SendData(AppInfo.Instence.SESSIONID_URL + "?uid=" + AppInfo.Instence.UserId + "&jisa_seq=" + AppInfo.Instence.JisaSEQ, "post", null, null, false, returnData));
+                            StartCoroutine(connect.SendData(AppInfo.Instance.SESSIONID_URL + "?uid=" + AppInfo.Instance.UserId + "&jisa_seq=" + AppInfo.Instance.JisaSEQ, "post", null, null, false, returnData));
                         });
                     }
                 }
@@ -104,9 +104,9 @@ public class Day : MonoBehaviour
 
         string sessionid = getData["SESSIONID"].ToString().Replace("\"", "");
 
-        Debug.Log("session: " + (AppInfo.Instence.SessionID == sessionid ? "match" : "mismatch"));
+        Debug.Log("session: " + (AppInfo.Instance.SessionID == sessionid ? "match" : "mismatch"));
 
-        if (AppInfo.Instence.SessionID != sessionid)
+        if (AppInfo.Instance.SessionID != sessionid)
         {
             alert.Open("다른 곳에서 로그인 중입니다. 관리자에게 문의해 주세요.");
             return;
@@ -116,6 +116,6 @@ public class Day : MonoBehaviour
             alert2.Open("콘텐츠를 다운로드 하시겠습니까?");
             return;
         }
-        sceneMove.Change(AppInfo.Instence.scenePlayer, loading);
+        sceneMove.Change(AppInfo.Instance.scenePlayer, loading);
     }
 }

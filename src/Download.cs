@@ -25,11 +25,11 @@ public class Download : MonoBehaviour
     {
         rectProgressBar = progressBar.gameObject.GetComponent<RectTransform>();
 
-        directory = AppInfo.Instence.FILE_PATH;
+        directory = AppInfo.Instance.FILE_PATH;
 
-        string fileName = AppInfo.Instence.MyVideoName;
+        string fileName = AppInfo.Instance.MyVideoName;
 
-        string url = AppInfo.Instence.VIDEO_URL + fileName;
+        string url = AppInfo.Instance.VIDEO_URL + fileName;
 
         WebRequest request_before = WebRequest.Create(new System.Uri(url));
         request_before.Method = "HEAD";

@@ -24,9 +24,9 @@ public class FooterBtn : MonoBehaviour
 
         exitBtn.onClick.AddListener(delegate ()
         {
-            AppInfo.Instence.UserId = "";
-            AppInfo.Instence.MyName = "";
-            sceneMove.Change(AppInfo.Instence.sceneLogin, loading);
+            AppInfo.Instance.UserId = "";
+            AppInfo.Instance.MyName = "";
+            sceneMove.Change(AppInfo.Instance.sceneLogin, loading);
         });
     }
 }

@@ -26,8 +26,8 @@ public class Loading : MonoBehaviour
     {
         yield return null;
 
-        // Scene을 비동기방식으로 처리, 불러올 Scene은 AppInfo.Instence.GetSceneName
-        AsyncOperation oper = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(AppInfo.Instence.GetSceneName);
+        // Scene을 비동기방식으로 처리, 불러올 Scene은 AppInfo.Instance.GetSceneName
+        AsyncOperation oper = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(AppInfo.Instance.GetSceneName);
 
         // 로딩이 완료가 되어도 씬을 활성화 하지 않음
         // allowSceneActivation을 flase로 하지 않으면 로딩이 끝나자마자 바로 씬 전환이 일어난다

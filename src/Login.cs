@@ -102,7 +102,7 @@ public class Login : MonoBehaviour
         form.AddField("pwd", userPw);
 
         resultFunction returnData = LoginSand;
-        StartCoroutine(connect.SendData(AppInfo.Instence.LOGIN_URL, "post", form, null, false, returnData));
+        StartCoroutine(connect.SendData(AppInfo.Instance.LOGIN_URL, "post", form, null, false, returnData));
     }
 
     void LoginSand(string _result)
@@ -119,18 +119,18 @@ public class Login : MonoBehaviour
             return;
         }
         
-        AppInfo.Instence.UserId = userId;
+        AppInfo.Instance.UserId = userId;
 
-        AppInfo.Instence.MyName = getData["TNAME"].ToString().Replace("\"", "");
-        AppInfo.Instence.JisaSEQ = getData["JISA_SEQ"].ToString().Replace("\"", "");
+        AppInfo.Instance.MyName = getData["TNAME"].ToString().Replace("\"", "");
+        AppInfo.Instance.JisaSEQ = getData["JISA_SEQ"].ToString().Replace("\"", "");
 
-        AppInfo.Instence.SessionID = getData["SESSIONID"].ToString().Replace("\"", "");
+        AppInfo.Instance.SessionID = getData["SESSIONID"].ToString().Replace("\"", "");
 
-        AppInfo.Instence.Master = getData["ADMINYN"].ToString().Replace("\"", "");
+        AppInfo.Instance.Master = getData["ADMINYN"].ToString().Replace("\"", "");
 
-        AppInfo.Instence.AGE5 = getData["AGE5"].ToString().Replace("\"", "");
-        AppInfo.Instence.AGE6 = getData["AGE6"].ToString().Replace("\"", "");
-        AppInfo.Instence.AGE7 = getData["AGE7"].ToString().Replace("\"", "");
+        AppInfo.Instance.AGE5 = getData["AGE5"].ToString().Replace("\"", "");
+        AppInfo.Instance.AGE6 = getData["AGE6"].ToString().Replace("\"", "");
+        AppInfo.Instance.AGE7 = getData["AGE7"].ToString().Replace("\"", "");
 
         Debug.Log("login: " + result);
 
@@ -148,7 +148,7 @@ public class Login : MonoBehaviour
             cookie.AllDelete();
         }
 
-        sceneMove.Change(AppInfo.Instence.sceneStep, loading);
+        sceneMove.Change(AppInfo.Instance.sceneStep, loading);
         
     }
 

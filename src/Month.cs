@@ -17,17 +17,17 @@ public class Month : MonoBehaviour
         sceneMove = new SceneMove();
         connect = new ConnectManager();
 
-        stepTexts.transform.Find("Title").GetComponent<RectTransform>().anchoredPosition = new Vector2(AppInfo.Instence.GetStepTitleX(AppInfo.Instence.StepNum - 1), 0);
+        stepTexts.transform.Find("Title").GetComponent<RectTransform>().anchoredPosition = new Vector2(AppInfo.Instance.GetStepTitleX(AppInfo.Instance.StepNum - 1), 0);
 
-        if (AppInfo.Instence.Master == "Y")
+        if (AppInfo.Instance.Master == "Y")
         {
             for (int i = 0; i < mBtn.Length; i++)
             {
                 int num = i + 1;
                 mBtn[i].onClick.AddListener(delegate ()
                 {
-                    AppInfo.Instence.MonthNum = num;
-                    sceneMove.Change(AppInfo.Instence.sceneDay, loading);
+                    AppInfo.Instance.MonthNum = num;
+                    sceneMove.Change(AppInfo.Instance.sceneDay, loading);
                 });
             }
         }
@@ -59,7 +59,7 @@ public class Month : MonoBehaviour
         data.AddField("month", nowMonth);
 
         resultFunction returnData = MonthSet;
-        StartCoroutine(connect.SendData(AppInfo.Instence.MONTH_URL, "post", data, null, false, returnData));
+        StartCoroutine(connect.SendData(AppInfo.Instance.MONTH_URL, "post", data, null, false, returnData));
     }
 
     private void MonthSet(string _result)
@@ -82,8 +82,8 @@ public class Month : MonoBehaviour
         int num = _n;
         mBtn[num-1].onClick.AddListener(delegate ()
         {
-            AppInfo.Instence.MonthNum = num;
-            sceneMove.Change(AppInfo.Instence.sceneDay, loading);
+            AppInfo.Instance.MonthNum = num;
+            sceneMove.Change(AppInfo.Instance.sceneDay, loading);
         });
 
         mBtn[num - 1].gameObject.GetComponent<Image>().color = new Color(1, 1, 1);

@@ -16,7 +16,7 @@ public class Step : MonoBehaviour
     {
         sceneMove = new SceneMove();
 
-        if (AppInfo.Instence.Master != "Y" && AppInfo.Instence.AGE5 == "0")
+        if (AppInfo.Instance.Master != "Y" && AppInfo.Instance.AGE5 == "0")
         {
             stepBtn1.gameObject.GetComponent<Image>().color = new Color(0.49019608f, 0.49019608f, 0.49019608f);
         }
@@ -24,13 +24,13 @@ public class Step : MonoBehaviour
         {            
             stepBtn1.onClick.AddListener(delegate ()
             {
-                AppInfo.Instence.StepNum = 1;
+                AppInfo.Instance.StepNum = 1;
                 NextMove();
             });            
         }
             
 
-        if (AppInfo.Instence.Master != "Y" && AppInfo.Instence.AGE6 == "0")
+        if (AppInfo.Instance.Master != "Y" && AppInfo.Instance.AGE6 == "0")
         {
             stepBtn2.gameObject.GetComponent<Image>().color = new Color(0.49019608f, 0.49019608f, 0.49019608f);  
         }
@@ -38,13 +38,13 @@ public class Step : MonoBehaviour
         {
             stepBtn2.onClick.AddListener(delegate ()
             {
-                AppInfo.Instence.StepNum = 2;
+                AppInfo.Instance.StepNum = 2;
                 NextMove();
             });
         }
             
 
-        if (AppInfo.Instence.Master != "Y" && AppInfo.Instence.AGE7 == "0")
+        if (AppInfo.Instance.Master != "Y" && AppInfo.Instance.AGE7 == "0")
         {
             stepBtn3.gameObject.GetComponent<Image>().color = new Color(0.49019608f, 0.49019608f, 0.49019608f);
         }
@@ -52,7 +52,7 @@ public class Step : MonoBehaviour
         {
             stepBtn3.onClick.AddListener(delegate ()
             {
-                AppInfo.Instence.StepNum = 3;
+                AppInfo.Instance.StepNum = 3;
                 NextMove();
             });
         }
@@ -60,7 +60,7 @@ public class Step : MonoBehaviour
     }
     void NextMove()
     {
-        sceneMove.Change(AppInfo.Instence.sceneMonth, loading);
+        sceneMove.Change(AppInfo.Instance.sceneMonth, loading);
     }
 
 }

@@ -104,7 +104,7 @@ public class Video : MonoBehaviour
         this.timerBtn.onClick.AddListener(VideoClickJump);
         this.loopBtn.onClick.AddListener(VideoLoop);
 
-        this.filePath = AppInfo.Instence.FILE_PATH + "/" + AppInfo.Instence.MyVideoName;
+        this.filePath = AppInfo.Instance.FILE_PATH + "/" + AppInfo.Instance.MyVideoName;
 
         // Without the file nothing is requested, so isLoadComplete stays false and every guarded
         // control returns early.
@@ -115,13 +115,13 @@ public class Video : MonoBehaviour
         }
 
         WWWForm wf = new WWWForm();
-        wf.AddField("step" , AppInfo.Instence.StepNum);
-        wf.AddField("month" , AppInfo.Instence.MonthNum);
-        wf.AddField("day" , AppInfo.Instence.DayNum);
+        wf.AddField("step" , AppInfo.Instance.StepNum);
+        wf.AddField("month" , AppInfo.Instance.MonthNum);
+        wf.AddField("day" , AppInfo.Instance.DayNum);
 
         resultFunction rf = VideoSet;
 
-        this.StartCoroutine(this.connect.SendData(AppInfo.Instence.INFO_URL , "post", wf , null , false , rf));
+        this.StartCoroutine(this.connect.SendData(AppInfo.Instance.INFO_URL , "post", wf , null , false , rf));
 
     }
 
@@ -277,7 +277,7 @@ public class Video : MonoBehaviour
                 // fails.
                 btnImg.gameObject.SetActive(false);
 
-                StartCoroutine(LoadImg(AppInfo.Instence.IMAGE_URL + imgBtn, btnImg));
+                StartCoroutine(LoadImg(AppInfo.Instance.IMAGE_URL + imgBtn, btnImg));
 
                 imgBtnObj.transform.GetComponent<Button>().onClick.AddListener(
                     () => {
@@ -294,7 +294,7 @@ public class Video : MonoBehaviour
         }
 
         // VideoCountComplete sends this as CON_SEQ.
-        AppInfo.Instence.VideoSEQ = jsonObj["SEQ"].ToString().Replace("\"", "");
+        AppInfo.Instance.VideoSEQ = jsonObj["SEQ"].ToString().Replace("\"", "");
 
         WWWForm wf = new WWWForm();
         // The count request always sends no=0, and its reply is not read by VideoCountComplete.
@@ -302,7 +302,7 @@ public class Video : MonoBehaviour
 
         resultFunction rf = VideoCountComplete;
 
-        this.StartCoroutine(this.connect.SendData(AppInfo.Instence.VIDEO_COUNT_URL, "post", wf, null, false, rf));
+        this.StartCoroutine(this.connect.SendData(AppInfo.Instance.VIDEO_COUNT_URL, "post", wf, null, false, rf));
 
     }
 
@@ -323,17 +323,17 @@ public class Video : MonoBehaviour
         }
 
         WWWForm wf = new WWWForm();
-        wf.AddField("JISA_SEQ", AppInfo.Instence.JisaSEQ);
-        wf.AddField("UID", AppInfo.Instence.UserId);
-        wf.AddField("CON_SEQ", AppInfo.Instence.VideoSEQ);
-        wf.AddField("AGE5", AppInfo.Instence.AGE5);
-        wf.AddField("AGE6", AppInfo.Instence.AGE6);
-        wf.AddField("AGE7", AppInfo.Instence.AGE7);
+        wf.AddField("JISA_SEQ", AppInfo.Instance.JisaSEQ);
+        wf.AddField("UID", AppInfo.Instance.UserId);
+        wf.AddField("CON_SEQ", AppInfo.Instance.VideoSEQ);
+        wf.AddField("AGE5", AppInfo.Instance.AGE5);
+        wf.AddField("AGE6", AppInfo.Instance.AGE6);
+        wf.AddField("AGE7", AppInfo.Instance.AGE7);
         wf.AddField("EVENT_TYPE", device);
 
         resultFunction rf = VideoLogSave;
 
-        this.StartCoroutine(this.connect.SendData(AppInfo.Instence.VIDEO_PLAY_CK_URL, "post", wf, null, false, rf));
+        this.StartCoroutine(this.connect.SendData(AppInfo.Instance.VIDEO_PLAY_CK_URL, "post", wf, null, false, rf));
 
     }
 
@@ -473,7 +473,7 @@ public class Video : MonoBehaviour
         this.videoPlayer.Stop();
         isBackBtn = true;
 
-        this.sceneMove.Change(AppInfo.Instence.sceneDay, this.loading);
+        this.sceneMove.Change(AppInfo.Instance.sceneDay, this.loading);
     }
 
     //UI 열기 닫기

@@ -91,11 +91,11 @@ public class AppTests
         Until(() => Find("Lock3") != null);
     }
 
-    static string MoviePath(string file) => Path.Combine(AppInfo.Instence.FILE_PATH, file);
+    static string MoviePath(string file) => Path.Combine(AppInfo.Instance.FILE_PATH, file);
 
     static void PutMovie(string file)
     {
-        Directory.CreateDirectory(AppInfo.Instence.FILE_PATH);
+        Directory.CreateDirectory(AppInfo.Instance.FILE_PATH);
         File.Copy(Path.Combine(serverFiles, file), MoviePath(file), true);
     }
 
@@ -109,7 +109,7 @@ public class AppTests
 
     static void OpenForMissingLesson(string scene)
     {
-        AppInfo.Instence.MyVideoName = "none.mp4";
+        AppInfo.Instance.MyVideoName = "none.mp4";
         Engine.LoadScene(scene);
         Frames(2);
     }
@@ -123,11 +123,11 @@ public class AppTests
         Run("click AlertOk", "type PwInput lesson123", "click LoginBtn");
         Until(() => Engine.SceneName == "Loading");
         Until(() => Engine.SceneName == "Step");
-        Assert.Equal("teacher01", AppInfo.Instence.UserId);
-        Assert.Equal("김하늘", AppInfo.Instence.MyName);
-        Assert.Equal("12", AppInfo.Instence.JisaSEQ);
-        Assert.Equal("0", AppInfo.Instence.AGE6);
-        Assert.NotEmpty(AppInfo.Instence.SessionID);
+        Assert.Equal("teacher01", AppInfo.Instance.UserId);
+        Assert.Equal("김하늘", AppInfo.Instance.MyName);
+        Assert.Equal("12", AppInfo.Instance.JisaSEQ);
+        Assert.Equal("0", AppInfo.Instance.AGE6);
+        Assert.NotEmpty(AppInfo.Instance.SessionID);
     }
 
     [Theory]
@@ -168,7 +168,7 @@ public class AppTests
         Frames(3);
         Assert.Equal("Step", Engine.SceneName);
         Open("Step1", "Month");
-        Assert.Equal(1, AppInfo.Instence.StepNum);
+        Assert.Equal(1, AppInfo.Instance.StepNum);
     }
 
     [Fact]
@@ -182,13 +182,13 @@ public class AppTests
         Frames(3);
         Assert.Equal("Month", Engine.SceneName);
         Open("Month1", "Day");
-        Assert.Equal(1, AppInfo.Instence.MonthNum);
+        Assert.Equal(1, AppInfo.Instance.MonthNum);
 
         LogIn("master01", "admin123");
         Open("Step2", "Month");
         Assert.Equal(Color.white, Find("Month2").GetComponent<Image>().color);
         Open("Month2", "Day");
-        Assert.Equal(2, AppInfo.Instence.MonthNum);
+        Assert.Equal(2, AppInfo.Instance.MonthNum);
     }
 
     [Fact]
@@ -208,7 +208,7 @@ public class AppTests
         Run("click ConfirmNo");
         Assert.Null(Find("Confirm"));
         Open("Day1", "Player");
-        Assert.Equal(1, AppInfo.Instence.DayNum);
+        Assert.Equal(1, AppInfo.Instance.DayNum);
     }
 
     [Fact]
@@ -216,7 +216,7 @@ public class AppTests
     {
         OpenDay();
         using (var client = new HttpClient())
-            (await client.PostAsync(AppInfo.Instence.LOGIN_URL, new FormUrlEncodedContent(new Dictionary<string, string> { ["id"] = "teacher01", ["pwd"] = "lesson123" }))).Dispose();
+            (await client.PostAsync(AppInfo.Instance.LOGIN_URL, new FormUrlEncodedContent(new Dictionary<string, string> { ["id"] = "teacher01", ["pwd"] = "lesson123" }))).Dispose();
         Run("click Day1");
         Until(() => Find("AlertText") != null);
         Assert.Equal("다른 곳에서 로그인 중입니다. 관리자에게 문의해 주세요.", Text("AlertText"));
@@ -224,14 +224,14 @@ public class AppTests
         Assert.Equal("Day", Engine.SceneName);
 
         var sessionUrl = typeof(AppInfo).GetField("SESSIONID_URL");
-        object realUrl = sessionUrl.GetValue(AppInfo.Instence);
-        sessionUrl.SetValue(AppInfo.Instence, AppInfo.Instence.VIDEO_URL + "none.asp");
+        object realUrl = sessionUrl.GetValue(AppInfo.Instance);
+        sessionUrl.SetValue(AppInfo.Instance, AppInfo.Instance.VIDEO_URL + "none.asp");
         try
         {
             Run("click AlertOk", "click Day1");
             Until(() => Find("AlertText") != null);
         }
-        finally { sessionUrl.SetValue(AppInfo.Instence, realUrl); }
+        finally { sessionUrl.SetValue(AppInfo.Instance, realUrl); }
         Assert.Equal("error: HTTP/1.1 404 Not Found", Text("AlertText"));
     }
 
@@ -260,7 +260,7 @@ public class AppTests
 
         var download = Find("Download").GetComponent<Download>();
         var downloadSet = typeof(Download).GetMethod("DownloadSet", BindingFlags.Instance | BindingFlags.NonPublic);
-        download.StartCoroutine((IEnumerator)downloadSet.Invoke(download, new object[] { AppInfo.Instence.VIDEO_URL + "none.mp4", "none.mp4" }));
+        download.StartCoroutine((IEnumerator)downloadSet.Invoke(download, new object[] { AppInfo.Instance.VIDEO_URL + "none.mp4", "none.mp4" }));
         Until(() => Text("AlertText") == "다운로드에 실패했습니다.");
         Assert.False(File.Exists(MoviePath("none.mp4")));
     }
@@ -365,8 +365,8 @@ public class AppTests
         Open("Step1", "Month");
         Open("BackBtn", "Step");
         Open("LogoutBtn", "Login");
-        Assert.Equal("", AppInfo.Instence.UserId);
-        Assert.Equal("", AppInfo.Instence.MyName);
+        Assert.Equal("", AppInfo.Instance.UserId);
+        Assert.Equal("", AppInfo.Instance.MyName);
     }
 
     [Fact]
