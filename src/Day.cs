@@ -67,7 +67,7 @@ public class Day : MonoBehaviour
                         {
                             isVideo = false;
                             AppInfo.Instance.MyVideoName = fileName;
-                            resultFunction returnData = SessionIDSand;
+                            resultFunction returnData = SessionIDResult;
                             StartCoroutine(connect.SendData(AppInfo.Instance.SESSIONID_URL + "?uid=" + AppInfo.Instance.UserId + "&jisa_seq=" + AppInfo.Instance.JisaSEQ, "post", null, null, false, returnData));
                         });
                     }
@@ -78,7 +78,7 @@ public class Day : MonoBehaviour
                             isVideo = true;
                             AppInfo.Instance.DayNum = num;
                             AppInfo.Instance.MyVideoName = fileName;
-                            resultFunction returnData = SessionIDSand;
+                            resultFunction returnData = SessionIDResult;
                             StartCoroutine(connect.SendData(AppInfo.Instance.SESSIONID_URL + "?uid=" + AppInfo.Instance.UserId + "&jisa_seq=" + AppInfo.Instance.JisaSEQ, "post", null, null, false, returnData));
                         });
                     }
@@ -88,7 +88,7 @@ public class Day : MonoBehaviour
         }
     }
 
-    private void SessionIDSand(string _result)
+    private void SessionIDResult(string _result)
     {
         JSONObject getData = new JSONObject(_result);
 

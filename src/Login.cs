@@ -101,11 +101,11 @@ public class Login : MonoBehaviour
         form.AddField("id", userId);
         form.AddField("pwd", userPw);
 
-        resultFunction returnData = LoginSand;
+        resultFunction returnData = LoginResult;
         StartCoroutine(connect.SendData(AppInfo.Instance.LOGIN_URL, "post", form, null, false, returnData));
     }
 
-    void LoginSand(string _result)
+    void LoginResult(string _result)
     {
         JSONObject getData = new JSONObject(_result);
 

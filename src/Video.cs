@@ -47,7 +47,7 @@ public class Video : MonoBehaviour
     private Button pauseBtn;
     private Button loopBtn;
 
-    private Text currentLebel;
+    private Text currentLabel;
 
     private Image videoBoxBg;
 
@@ -65,7 +65,7 @@ public class Video : MonoBehaviour
 
     private bool isBackBtn = false;    
     private bool isLoadComplete = false;
-    private bool isPlayComplet = false;
+    private bool isPlayComplete = false;
     private bool isUIOpenMotion = false;
     private bool isUIOpen = true;
     private bool isLoop = false;
@@ -79,7 +79,7 @@ public class Video : MonoBehaviour
         sceneMove = new SceneMove();
         connect = new ConnectManager();
 
-        this.currentLebel = playrUI.transform.Find("TimeText").gameObject.GetComponent<Text>();
+        this.currentLabel = playrUI.transform.Find("TimeText").gameObject.GetComponent<Text>();
         this.timerBtn = playrUI.transform.Find("BarBtn").gameObject.GetComponent<Button>();
         this.loopBtn = playrUI.transform.Find("ReplayBtn").gameObject.GetComponent<Button>();
         this.playBtn = playBtnSet.transform.Find("PlayBtn").gameObject.GetComponent<Button>();
@@ -129,7 +129,7 @@ public class Video : MonoBehaviour
     void OnDestroy(){
         this.sceneMove = null;
         this.connect = null;
-        this.currentLebel = null;
+        this.currentLabel = null;
         this.timerBtn = null;
         this.loopBtn = null;
         this.playBtn = null;
@@ -160,7 +160,7 @@ public class Video : MonoBehaviour
 
     void Update()
     {
-        if (this.videoPlayer.isPlaying && this.videoPlayer.isPrepared && !isPlayComplet)
+        if (this.videoPlayer.isPlaying && this.videoPlayer.isPrepared && !isPlayComplete)
         {
             // Runs 0..1; for example, 30 s into a 120 s video gives 0.25.
             float ratio = (float)videoPlayer.time / (float)videoPlayer.length;
@@ -195,7 +195,7 @@ public class Video : MonoBehaviour
                 currentTimeS = sec.ToString();
             }
 
-            this.currentLebel.text = currentTimeM + ":" + currentTimeS + " / " + totalTimeM + ":" + totalTimeS;
+            this.currentLabel.text = currentTimeM + ":" + currentTimeS + " / " + totalTimeM + ":" + totalTimeS;
 
             float timeBarWidth = this.rectTimerBarBg.rect.width * ratio;
 
@@ -210,7 +210,7 @@ public class Video : MonoBehaviour
         // The end is detected as a paused player whose time matches the length by exact, floored
         // or rounded equality. For example, 59.97 against 60.0 passes by rounding, and so does a
         // manual pause within the last second.
-        if (this.videoPlayer.isPaused && this.videoPlayer.isPrepared && !isPlayComplet)
+        if (this.videoPlayer.isPaused && this.videoPlayer.isPrepared && !isPlayComplete)
         {
             if (this.videoPlayer.time == this.videoPlayer.length || Math.Floor((float)this.videoPlayer.time) == Math.Floor((float)this.videoPlayer.length) || Math.Round((float)this.videoPlayer.time) == Math.Round((float)this.videoPlayer.length))
             {
@@ -229,7 +229,7 @@ public class Video : MonoBehaviour
                 if (!isLoop)
                 {
                     // Keeps both branches of Update from running again.
-                    isPlayComplet = true;
+                    isPlayComplete = true;
                     playBtn.gameObject.SetActive(true);
                     pauseBtn.gameObject.SetActive(false);
 
@@ -237,7 +237,7 @@ public class Video : MonoBehaviour
                 }
                 else
                 {
-                    // isPlayComplet stays false here, so this check repeats each frame until the
+                    // isPlayComplete stays false here, so this check repeats each frame until the
                     // player leaves the paused state.
                     this.videoPlayer.Play();
                 }
@@ -352,9 +352,9 @@ public class Video : MonoBehaviour
         if (!this.videoPlayer.isPlaying)
         {
             // Lets Update track progress and detect the end again.
-            if (isPlayComplet)
+            if (isPlayComplete)
             {
-                isPlayComplet = false;
+                isPlayComplete = false;
             }
 
             this.videoPlayer.Play();
@@ -563,7 +563,7 @@ public class Video : MonoBehaviour
             yield return waitTime;
         }
 
-        this.isPlayComplet = false;
+        this.isPlayComplete = false;
         this.isLoadComplete = true;
         videoPlayer.Play();
 
@@ -592,7 +592,7 @@ public class Video : MonoBehaviour
             this.totalTimeS = totalSeconds.ToString();
         }
 
-        this.currentLebel.text = "00:00" + " / " + totalTimeM + ":" + totalTimeS;
+        this.currentLabel.text = "00:00" + " / " + totalTimeM + ":" + totalTimeS;
 
         while (this.videoPlayer.isPlaying)
         {
