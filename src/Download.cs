@@ -31,8 +31,8 @@ public class Download : MonoBehaviour
 
         string url = AppInfo.Instance.VIDEO_URL + fileName;
 
-        WebRequest request_before = WebRequest.Create(new System.Uri(url));
-        request_before.Method = "HEAD";
+        WebRequest headRequest = WebRequest.Create(new System.Uri(url));
+        headRequest.Method = "HEAD";
 
         fullProgressBarSize = rectProgressBar.rect.width;
         rectProgressBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 0);
@@ -46,7 +46,7 @@ public class Download : MonoBehaviour
 
         try
         {
-            using (WebResponse response = request_before.GetResponse())
+            using (WebResponse response = headRequest.GetResponse())
             {
                 // 해당 url의 파일크기를 구한다.
                 totalLength = response.ContentLength;
@@ -85,8 +85,8 @@ public class Download : MonoBehaviour
 
             rectProgressBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, barSize);
 
-            string processGdiv = GetSize((long)uwr.downloadedBytes, 2);
-            progressText.text = processGdiv + " / " + downFileTotalByte;
+            string downloadedSize = GetSize((long)uwr.downloadedBytes, 2);
+            progressText.text = downloadedSize + " / " + downFileTotalByte;
 
         }
 
@@ -106,11 +106,11 @@ public class Download : MonoBehaviour
         uwr.Dispose();
     }
 
-    string GetSize(long pDrvSize, int pi)
+    string GetSize(long byteCount, int decimals)
     {
         int DSize = 0;
 
-        double drv = pDrvSize;
+        double drv = byteCount;
 
         string DSData = "Byte";
 
@@ -134,11 +134,11 @@ public class Download : MonoBehaviour
         if (DSize != 0)
         {
 
-            if (pi == 1)
+            if (decimals == 1)
                 returnString = string.Format("{0:F1}{1}", drv, DSData);
-            else if (pi == 2)
+            else if (decimals == 2)
                 returnString = string.Format("{0:F2}{1}", drv, DSData);
-            else if (pi == 3)
+            else if (decimals == 3)
                 returnString = string.Format("{0:F3}{1}", drv, DSData);
             else
                 returnString = string.Format("{0}{1}", Convert.ToInt32(drv), DSData);
