@@ -55,9 +55,7 @@ public class Loading : MonoBehaviour
             else
             {
                 float progress = oper.progress * 100f;
-                float progress1 = oper.progress;
-                
-                 float barSize = fullProgressBarSize * progress1;
+                float barSize = fullProgressBarSize * oper.progress;
                 rectProgressBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, barSize);
 
                 int percent = Mathf.RoundToInt(progress);

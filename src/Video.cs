@@ -253,10 +253,7 @@ public class Video : MonoBehaviour
     private void VideoSet(string _result)
     {
         
-        string json = _result;
-
-
-        JSONObject jsonObj = new JSONObject(json);
+        JSONObject jsonObj = new JSONObject(_result);
 
         for (int i = 0; i < imgBtnTotalNum; i++)
         {
@@ -435,7 +432,7 @@ public class Video : MonoBehaviour
             return;
         }
 
-        this.videoPlayer.time = (double)_time;
+        this.videoPlayer.time = _time;
     }
 
     /// <summary>
@@ -532,8 +529,7 @@ public class Video : MonoBehaviour
         if(!wr.isNetworkError&&!wr.isHttpError){
             Texture2D tex = texDl.texture;
             // Uses 1 pixel per unit with the pivot at the bottom-left corner.
-            var mySprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero, 1f);
-            _img.sprite = mySprite;;
+            _img.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero, 1f);
             _img.color = new Color(1, 1, 1, 1);
             _img.gameObject.SetActive(true);
         }
